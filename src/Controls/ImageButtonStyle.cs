@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+
+
+namespace Allemex.Controls {
+	/// <summary>
+	/// Implicit values 0 to 2 follow declaration order, so reordering changes them.
+	/// </summary>
+	public enum ImageButtonStyle {
+		Button,
+		CheckBox,
+		RadioButton
+	}
+}
