@@ -9,8 +9,7 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 using System.Security;
 using Allemex;
-using Allemex.Controls.Properties;
-using Allemex.Helpers;
+using static Allemex.Helpers;
 
 namespace Allemex.Controls
 {
@@ -272,9 +271,9 @@ namespace Allemex.Controls
         /// </summary>
         public void LoadImages()
         {
-            // With no image source there is nothing to load, and items keep the image index they
+            // With a fixed index there is nothing to load, and items keep the image index they
             // were given when added.
-            if (m_imageSource != ListViewImageSource.None)
+            if (m_imageSource != ListViewImageSource.FixedIndex)
             {
                 InitiateImageLoad();
             }
@@ -507,7 +506,7 @@ namespace Allemex.Controls
             {
                 // Under AutoLoadImages the index is not set here. InitiateImageLoad only queues
                 // items whose index is -1.
-                if (m_imageSource == ListViewImageSource.None)
+                if (m_imageSource == ListViewImageSource.FixedIndex)
                     lvi.ImageIndex = m_defaultImageIndex;
                 else if (m_imageSource == ListViewImageSource.SystemIcons)
                     lvi.ImageIndex = -1;
@@ -546,7 +545,7 @@ namespace Allemex.Controls
             }
             else
             {
-                if (m_imageSource == ListViewImageSource.None)
+                if (m_imageSource == ListViewImageSource.FixedIndex)
                     item.ImageIndex = m_defaultImageIndex;
                 else if (m_imageSource == ListViewImageSource.SystemIcons)
                     item.ImageIndex = -1;
@@ -700,7 +699,7 @@ namespace Allemex.Controls
             }
 
             // The index of -1 makes this item eligible again. LoadImages then rescans every item,
-            // and does nothing when ImageSource is None.
+            // and does nothing when ImageSource is FixedIndex.
             item.ImageIndex = -1;
             LoadImages();
         }
@@ -759,7 +758,7 @@ namespace Allemex.Controls
                     }
 
                     ListViewCacheItem item = new ListViewCacheItem(label, ActiveCaching);
-                    if (m_imageSource == ListViewImageSource.None)
+                    if (m_imageSource == ListViewImageSource.FixedIndex)
                         item.ImageIndex = m_defaultImageIndex;
 
                     IListViewImagesItem eventItem = null;
@@ -807,7 +806,7 @@ namespace Allemex.Controls
 
             //don't start loading until the actual event that the user wants to load has been executed.
             //let the page set up first.  This provides a better user experience, as it won't BLOCK navigation.
-            if (ImageSource != ListViewImageSource.None)
+            if (ImageSource != ListViewImageSource.FixedIndex)
             {
                 // Loading starts after EndUpdate, so every item already has its final Index.
                 InitiateImageLoad();

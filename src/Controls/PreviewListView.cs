@@ -1,4 +1,6 @@
+using System.Drawing;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace Allemex.Controls {
     [Obfuscation(Exclude = true)]
@@ -31,5 +33,30 @@ namespace Allemex.Controls {
         bool Locked { get; }
         PreviewListViewItemIconType IconType { get; set; }
 
+    }
+
+    /// <summary>
+    /// ListViewImages that draws a selected item's image highlighted, unless RenderSelectedImage
+    /// is turned off.
+    /// </summary>
+    public class PreviewListView : ListViewImages {
+        private bool _renderSelectedImage = true;
+
+        /// <summary>
+        /// Gets or sets whether a selected item's image is drawn highlighted.
+        /// </summary>
+        public bool RenderSelectedImage {
+            get { return _renderSelectedImage; }
+            set { _renderSelectedImage = value; }
+        }
+
+        protected override void DrawItemImage(Graphics graphics, Rectangle bounds, ListViewItem item, Image image) {
+            base.DrawItemImage(graphics, bounds, item, image);
+            if (_renderSelectedImage && item.Selected) {
+                using (Brush highlight = new SolidBrush(Color.FromArgb(96, SystemColors.Highlight))) {
+                    graphics.FillRectangle(highlight, bounds);
+                }
+            }
+        }
     }
 }

@@ -410,8 +410,7 @@ namespace Allemex.Controls
         /// <param name="enabled">The enabled state.</param>
         public void SetButtonEnabledState(WizardHostButton button, bool enabled)
         {
-            // FinishButton maps to btnCancel, since that one button serves as cancel, close and
-            // finish.
+            // Cancel maps to btnCancel, since that one button serves as cancel, close and finish.
             _buttons[(int)button].Enabled = enabled;
         }
 
@@ -691,9 +690,9 @@ namespace Allemex.Controls
         {
 			// Size 3 matches the three WizardHostButton values assigned below.
 			_buttons = new Button[ 3 ];
-            _buttons[(int)WizardHostButton.NextButton] = btnNext;
-            _buttons[(int)WizardHostButton.PreviousButton] = btnPrevious;
-            _buttons[(int)WizardHostButton.FinishButton] = btnCancel;
+            _buttons[(int)WizardHostButton.Next] = btnNext;
+            _buttons[(int)WizardHostButton.Back] = btnPrevious;
+            _buttons[(int)WizardHostButton.Cancel] = btnCancel;
         }
 
         #endregion

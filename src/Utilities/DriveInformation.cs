@@ -303,7 +303,7 @@ namespace Allemex.Utilities
 		{
 			// Suppresses the system error dialog that touching an empty removable drive would
 			// otherwise raise. The previous mode is restored in finally whatever the outcome.
-			uint oldmode = Kernel32.SetErrorMode(Kernel32.SEM_FAILCRITICALERRORS);
+			uint oldmode = Kernel32.SetErrorMode((uint)Kernel32.SEM.SEM_FAILCRITICALERRORS);
 			// Listing the path is the readiness probe. Only an IOException counts as not ready;
 			// any other exception reaches the caller.
 			try
