@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Allemex.Controls;
@@ -82,6 +84,314 @@ namespace Allemex.Tests
 
             Assert.True(closed);
             Assert.True(form.IsDisposed);
+        }
+    
+        [Fact]
+        public void ControlButtonClicksOnlyWhenReleasedInside()
+        {
+            ControlButton button = new ControlButton();
+            button.SetStateImage(ControlButtonState.Up, new Bitmap(10, 10));
+            button.Location = new Point(20, 20);
+            int clicks = 0;
+            button.OnClick += (sender, e) => clicks++;
+
+            Assert.False(button.MouseDown(new Point(5, 5)));
+            Assert.Throws<AllemexException>(() => button.MouseUp(new Point(25, 25)));
+
+            Assert.True(button.MouseDown(new Point(25, 25)));
+            Assert.Equal(ControlButtonState.Down, button.State);
+            button.MouseUp(new Point(25, 25));
+            Assert.Equal(1, clicks);
+
+            button.MouseDown(new Point(25, 25));
+            button.MouseUp(new Point(50, 50));
+            Assert.Equal(1, clicks);
+            Assert.Equal(ControlButtonState.Up, button.State);
+        }
+
+        private static Color PaintedAt(GraphicLabel label, int x, int y)
+        {
+            using (Bitmap bitmap = new Bitmap(label.Width, label.Height))
+            {
+                label.DrawToBitmap(bitmap, new Rectangle(Point.Empty, label.Size));
+                return bitmap.GetPixel(x, y);
+            }
+        }
+
+        [Fact]
+        public void GraphicLabelPaintsEachSkinStyle()
+        {
+            using (GraphicLabel label = new GraphicLabel())
+            {
+                label.Size = new Size(100, 40);
+                label.BackColor = Color.Lime;
+
+                label.GraphicStyle = GraphicSkinStyle.NoImage;
+                Assert.Equal(Color.Lime.ToArgb(), PaintedAt(label, 50, 20).ToArgb());
+
+                label.SetGraphic(GraphicLocation.SingleImage, TestSupport.Filled(4, 4, Color.Red));
+                label.GraphicStyle = GraphicSkinStyle.SingleImage;
+                Assert.Equal(Color.Red.ToArgb(), PaintedAt(label, 50, 20).ToArgb());
+
+                label.SetGraphic(GraphicLocation.StaticLeft, TestSupport.Filled(10, 40, Color.Blue));
+                label.SetGraphic(GraphicLocation.StaticRight, TestSupport.Filled(12, 40, Color.Yellow));
+                label.SetGraphic(GraphicLocation.ScaleMiddle, TestSupport.Filled(8, 60, Color.Gray));
+                label.GraphicStyle = GraphicSkinStyle.StaticEastWestScaleMiddle;
+                Assert.Equal(Color.Blue.ToArgb(), PaintedAt(label, 2, 20).ToArgb());
+                Assert.Equal(Color.Gray.ToArgb(), PaintedAt(label, 50, 20).ToArgb());
+                Assert.Equal(Color.Yellow.ToArgb(), PaintedAt(label, 95, 20).ToArgb());
+
+                label.SetGraphic(GraphicLocation.TopLeft, TestSupport.Filled(6, 6, Color.Red));
+                label.SetGraphic(GraphicLocation.BottomRight, TestSupport.Filled(6, 6, Color.Blue), false);
+                label.GraphicStyle = GraphicSkinStyle.EightBorders;
+                Assert.Equal(Color.Red.ToArgb(), PaintedAt(label, 1, 1).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), PaintedAt(label, 98, 38).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), PaintedAt(label, 50, 20).ToArgb());
+
+                label.SetGraphic(GraphicLocation.StaticLeft, TestSupport.Filled(10, 25, Color.Blue), true);
+                Assert.Equal(25, label.Height);
+            }
+        }
+
+        [Fact]
+        public void EastWestSkinWithoutItsImagesThrowsTheResourceMessage()
+        {
+            using (GraphicLabel label = new GraphicLabel())
+            {
+                label.Size = new Size(100, 40);
+                label.GraphicStyle = GraphicSkinStyle.StaticEastWestScaleMiddle;
+                label.SetGraphic(GraphicLocation.StaticLeft, TestSupport.Filled(10, 40, Color.Blue));
+                Exception error = Assert.ThrowsAny<Exception>(() => PaintedAt(label, 0, 0));
+                while (!(error is AllemexException) && error.InnerException != null) error = error.InnerException;
+                Assert.IsType<AllemexException>(error);
+                Assert.Equal("The east-west style needs the StaticLeft, StaticRight and ScaleMiddle images.", error.Message);
+            }
+        }
+
+        private static void Mouse(Control control, int msg, int x, int y)
+        {
+            TestSupport.Send(control, msg, new IntPtr(msg == 0x0202 ? 0 : 1), TestSupport.MakeLParam(x, y));
+        }
+
+        [Fact]
+        public void ImageButtonShowsTheImageOfEachState()
+        {
+            Image normal = new Bitmap(1, 1), hover = new Bitmap(1, 1), press = new Bitmap(1, 1), selectedEnter = new Bitmap(1, 1);
+            Image selectedLeave = new Bitmap(1, 1), disabled = new Bitmap(1, 1), selectedDisabled = new Bitmap(1, 1);
+            using (Form form = new Form())
+            {
+                ImageButton button = new ImageButton();
+                button.ButtonStyle = ImageButtonStyle.CheckBox;
+                button.Size = new Size(40, 40);
+                button.NormalImage = normal;
+                button.NormalHoverImage = hover;
+                button.PressImage = press;
+                button.SelectedEnterImage = selectedEnter;
+                button.SelectedLeaveImage = selectedLeave;
+                button.NormalDisabledImage = disabled;
+                button.SelectedDisabledImage = selectedDisabled;
+                form.Controls.Add(button);
+                form.Show();
+
+                Assert.Same(normal, button.Image);
+                Mouse(button, 0x0200, 10, 10);
+                Assert.Same(hover, button.Image);
+                Mouse(button, 0x0201, 10, 10);
+                Assert.Same(press, button.Image);
+                Mouse(button, 0x0202, 10, 10);
+                Assert.True(button.Selected);
+                Assert.Same(selectedEnter, button.Image);
+                Mouse(button, 0x0200, 80, 80);
+                Assert.Same(selectedLeave, button.Image);
+                button.Enabled = false;
+                Assert.Same(selectedDisabled, button.Image);
+                button.Selected = false;
+                Assert.Same(disabled, button.Image);
+            }
+        }
+
+        [Fact]
+        public void ImageButtonCheckBoxTogglesAndRadioButtonOnlyTurnsOn()
+        {
+            using (Form form = new Form())
+            {
+                ImageButton check = new ImageButton();
+                check.ButtonStyle = ImageButtonStyle.CheckBox;
+                check.Size = new Size(40, 40);
+                ImageButton radio = new ImageButton();
+                radio.ButtonStyle = ImageButtonStyle.RadioButton;
+                radio.Size = new Size(40, 40);
+                radio.Left = 50;
+                form.Controls.Add(check);
+                form.Controls.Add(radio);
+                form.Show();
+                int checkChanges = 0, radioChanges = 0, clicks = 0;
+                check.CheckedChanged += (sender, e) => checkChanges++;
+                radio.CheckedChanged += (sender, e) => radioChanges++;
+                check.Click += (sender, e) => clicks++;
+
+                for (int i = 0; i < 2; i++)
+                {
+                    Mouse(check, 0x0201, 5, 5);
+                    Mouse(check, 0x0202, 5, 5);
+                    Mouse(radio, 0x0201, 5, 5);
+                    Mouse(radio, 0x0202, 5, 5);
+                }
+                Assert.False(check.Selected);
+                Assert.Equal(2, checkChanges);
+                Assert.Equal(2, clicks);
+                Assert.True(radio.Selected);
+                Assert.Equal(1, radioChanges);
+
+                // A release outside still toggles a check box, but raises neither event.
+                Mouse(check, 0x0201, 5, 5);
+                Mouse(check, 0x0202, 90, 90);
+                Assert.True(check.Selected);
+                Assert.Equal(2, checkChanges);
+                Assert.Equal(2, clicks);
+            }
+        }
+
+        [Fact]
+        public void SingleImageViewFitsALargeImageAndZoomsWithTheWheel()
+        {
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(300, 300);
+                SingleImageView view = new SingleImageView();
+                view.Dock = DockStyle.Fill;
+                form.Controls.Add(view);
+                form.Show();
+
+                view.Image = new Bitmap(600, 400);
+                Assert.Equal(0.5f, view.ViewScale, 3);
+                PreviewPicture picture = view.Controls.OfType<PreviewPicture>().Single();
+                Assert.Equal(new Size(300, 200), picture.Size);
+                Assert.Equal(new Point(0, 50), picture.Location);
+
+                TestSupport.Send(picture, 0x020A, new IntPtr(120 << 16), TestSupport.MakeLParam(10, 10));
+                Assert.Equal(0.7f, view.ViewScale, 3);
+                Assert.Equal(new Size(420, 280), picture.Size);
+                for (int i = 0; i < 5; i++)
+                {
+                    TestSupport.Send(picture, 0x020A, new IntPtr(-120 << 16), TestSupport.MakeLParam(10, 10));
+                }
+                Assert.Equal(0.15f, view.ViewScale, 3);
+
+                view.Image = new Bitmap(50, 50);
+                Assert.Equal(1f, view.ViewScale, 3);
+            }
+        }
+
+        [Fact]
+        public void PreviewPictureRefusesToFitAnEmptyArea()
+        {
+            using (Control parent = new Control())
+            {
+                PreviewPicture picture = new PreviewPicture();
+                parent.Controls.Add(picture);
+                picture.FitToArea();
+
+                picture.Image = new Bitmap(10, 10);
+                Assert.Equal("The image cannot be fitted: the area has zero width and height.", Assert.Throws<ArgumentException>(() => picture.FitToArea()).Message);
+                parent.Size = new Size(0, 10);
+                Assert.Equal("The image cannot be fitted: the area has zero width.", Assert.Throws<ArgumentException>(() => picture.FitToArea()).Message);
+                parent.Size = new Size(10, 0);
+                Assert.Equal("The image cannot be fitted: the area has zero height.", Assert.Throws<ArgumentException>(() => picture.FitToArea()).Message);
+            }
+        }
+
+        [Fact]
+        public void ScrollableContainerClampsTheScrollPosition()
+        {
+            using (ScrollableContainer container = new ScrollableContainer())
+            {
+                container.Size = new Size(100, 100);
+                container.AutoScroll = true;
+                Control content = new Control();
+                content.Size = new Size(300, 300);
+                container.Controls.Add(content);
+                HScrollBar bar = container.Controls.OfType<HScrollBar>().Single();
+                Assert.True(bar.Visible);
+
+                container.UpdateScrollPosition(1000, -50);
+                Assert.Equal(new Point(bar.Maximum - bar.LargeChange, 0), container.ScrollPosition);
+                Assert.Equal(-container.ScrollPosition.X, content.Left);
+                container.UpdateScrollPosition(-30, 0);
+                Assert.Equal(bar.Maximum - bar.LargeChange - 30, container.ScrollPosition.X);
+                Assert.Equal(-container.ScrollPosition.X, content.Left);
+            }
+        }
+
+        private class WizardPage : WizardPageBase
+        {
+            public bool Valid = true;
+            public WizardPage(string title) : base(title) { }
+            public override bool CanValidate() { return Valid; }
+            public object Property(string name) { object value; Properties.TryGetValue(name, out value); return value; }
+        }
+
+        private static void Click(WizardHostBase host, string name)
+        {
+            host.Controls.OfType<Button>().Single(b => b.Name == name).PerformClick();
+        }
+
+        [Fact]
+        public void WizardNavigatesValidatesAndFinishes()
+        {
+            string presets = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "installdata.dat");
+            File.WriteAllText(presets, "<Settings><Properties><Property name=\"Folder\" value=\"/photos\" /></Properties></Settings>");
+            try
+            {
+                WizardHostBase host = new WizardHostBase();
+                host.DefaultTitle = "Setup";
+                WizardPage first = new WizardPage("First"), second = new WizardPage(""), third = new WizardPage("Third");
+                Assert.Equal(0, host.AddPage(first));
+                host.AddPage(second);
+                Assert.Equal(2, host.AddPage(third));
+                Assert.Throws<AllemexException>(() => host.AddPage(first));
+                host.Show();
+
+                Assert.Same(first, host.CurrentPage);
+                Assert.Equal("/photos", first.Property("Folder"));
+                Click(host, "btnNext");
+                Assert.Same(second, host.CurrentPage);
+                Assert.Equal("Setup", host.Text);
+                second.Valid = false;
+                Click(host, "btnNext");
+                Assert.Same(second, host.CurrentPage);
+                Click(host, "btnPrevious");
+                Assert.Same(first, host.CurrentPage);
+                Click(host, "btnNext");
+                second.Valid = true;
+                Click(host, "btnNext");
+                Assert.Same(third, host.CurrentPage);
+                Assert.Equal(CloseButtonType.Finish, host.CloseButtonType);
+                host.NavigateBack();
+                Assert.Same(second, host.CurrentPage);
+                Assert.Equal(CloseButtonType.Cancel, host.CloseButtonType);
+                host.NavigateNext();
+
+                Click(host, "btnCancel");
+                Assert.Equal(DialogResult.OK, host.DialogResult);
+                Assert.True(host.IsDisposed);
+            }
+            finally
+            {
+                File.Delete(presets);
+            }
+        }
+
+        [Fact]
+        public void WizardCancelClosesWithCancel()
+        {
+            WizardHostBase host = new WizardHostBase();
+            host.AddPage(new WizardPage("First"));
+            host.AddPage(new WizardPage("Second"));
+            host.Show();
+            Click(host, "btnCancel");
+            Assert.Equal(DialogResult.Cancel, host.DialogResult);
+            Assert.True(host.IsDisposed);
         }
     }
 }
