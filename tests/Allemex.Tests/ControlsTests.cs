@@ -389,6 +389,10 @@ namespace Allemex.Tests
             host.AddPage(new WizardPage("First"));
             host.AddPage(new WizardPage("Second"));
             host.Show();
+            host.SetButtonEnabledState(WizardHostButton.Back, true);
+            host.SetButtonEnabledState(WizardHostButton.Next, false);
+            Assert.True(host.Controls["btnPrevious"].Enabled);
+            Assert.False(host.Controls["btnNext"].Enabled);
             Click(host, "btnCancel");
             Assert.Equal(DialogResult.Cancel, host.DialogResult);
             Assert.True(host.IsDisposed);
