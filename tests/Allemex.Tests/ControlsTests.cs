@@ -278,8 +278,13 @@ namespace Allemex.Tests
                 }
                 Assert.Equal(0.15f, view.ViewScale, 3);
 
-                view.Image = new Bitmap(50, 50);
+                // An image that fits is shown whole, at its own size.
+                Bitmap photo = new Bitmap(50, 80, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                using (Graphics graphics = Graphics.FromImage(photo)) graphics.Clear(Color.Teal);
+                view.Image = photo;
                 Assert.Equal(1f, view.ViewScale, 3);
+                Assert.Equal(new Size(50, 80), picture.Size);
+                Assert.Equal(Color.Teal.ToArgb(), ListViewTests.ScreenPixel(picture, new Point(25, 40)).ToArgb());
             }
         }
 

@@ -273,7 +273,7 @@ namespace Allemex.Tests
             }
         }
     
-        private static Color ScreenPixel(Control control, Point point)
+        internal static Color ScreenPixel(Control control, Point point)
         {
             control.Refresh();
             Application.DoEvents();
