@@ -284,7 +284,7 @@ namespace Allemex.Tests
                 view.Image = photo;
                 Assert.Equal(1f, view.ViewScale, 3);
                 Assert.Equal(new Size(50, 80), picture.Size);
-                Assert.Equal(Color.Teal.ToArgb(), ListViewTests.ScreenPixel(picture, new Point(25, 40)).ToArgb());
+                Assert.Equal(Color.Teal.ToArgb(), TestSupport.ScreenPixel(picture, new Point(25, 40)).ToArgb());
             }
         }
 

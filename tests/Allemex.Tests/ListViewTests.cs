@@ -192,7 +192,7 @@ namespace Allemex.Tests
                 // The view draws each cached image at its item's icon.
                 ListViewCacheItem b = items.Single(item => item.Text == "b");
                 Rectangle icon = list.GetItemRect(b.Index, ItemBoundsPortion.Icon);
-                Assert.Equal(Color.FromArgb(40, 80, 160).ToArgb(), ScreenPixel(list, new Point(icon.Left + icon.Width / 2, icon.Top + icon.Height / 2)).ToArgb());
+                Assert.Equal(Color.FromArgb(40, 80, 160).ToArgb(), TestSupport.ScreenPixel(list, new Point(icon.Left + icon.Width / 2, icon.Top + icon.Height / 2)).ToArgb());
             }
         }
 
@@ -273,18 +273,6 @@ namespace Allemex.Tests
             }
         }
     
-        internal static Color ScreenPixel(Control control, Point point)
-        {
-            control.Refresh();
-            Application.DoEvents();
-            using (Bitmap shown = new Bitmap(1, 1))
-            using (Graphics graphics = Graphics.FromImage(shown))
-            {
-                graphics.CopyFromScreen(control.PointToScreen(point), Point.Empty, shown.Size);
-                return shown.GetPixel(0, 0);
-            }
-        }
-
         [Fact]
         public void PreviewListViewHighlightsASelectedImageUnlessTurnedOff()
         {
@@ -304,11 +292,11 @@ namespace Allemex.Tests
                 Rectangle icon = list.GetItemRect(0, ItemBoundsPortion.Icon);
                 Point middle = new Point(icon.Left + icon.Width / 2, icon.Top + icon.Height / 2);
 
-                Assert.Equal(Color.Lime.ToArgb(), ScreenPixel(list, middle).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), TestSupport.ScreenPixel(list, middle).ToArgb());
                 list.Items[0].Selected = true;
-                Assert.NotEqual(Color.Lime.ToArgb(), ScreenPixel(list, middle).ToArgb());
+                Assert.NotEqual(Color.Lime.ToArgb(), TestSupport.ScreenPixel(list, middle).ToArgb());
                 list.RenderSelectedImage = false;
-                Assert.Equal(Color.Lime.ToArgb(), ScreenPixel(list, middle).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), TestSupport.ScreenPixel(list, middle).ToArgb());
             }
         }
 

@@ -73,5 +73,20 @@ namespace Allemex.Tests
             }
             return condition();
         }
+
+        /// <summary>
+        /// The colour on screen at a point of the control, once it has repainted.
+        /// </summary>
+        public static Color ScreenPixel(Control control, Point point)
+        {
+            control.Refresh();
+            Application.DoEvents();
+            using (Bitmap shown = new Bitmap(1, 1))
+            using (Graphics graphics = Graphics.FromImage(shown))
+            {
+                graphics.CopyFromScreen(control.PointToScreen(point), Point.Empty, shown.Size);
+                return shown.GetPixel(0, 0);
+            }
+        }
     }
 }
