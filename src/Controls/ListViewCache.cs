@@ -56,7 +56,7 @@ namespace Allemex.Controls
         }
 
         /// <summary>
-        /// Draws the item's image centred in bounds.
+        /// Draws the item's image into bounds, which the caller has centred on the icon.
         /// </summary>
         protected virtual void DrawItemImage(Graphics graphics, Rectangle bounds, ListViewItem item, Image image)
         {
