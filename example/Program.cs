@@ -44,7 +44,16 @@ namespace Allemex.Example
                 string file = ((IListViewImagesItem)list.SelectedItems[0].Tag).ImageFileName;
                 Trace.WriteLine("Showing " + file);
                 Image previous = viewer.Image;
-                viewer.Image = Image.FromFile(file);
+                try
+                {
+                    viewer.Image = Image.FromFile(file);
+                }
+                catch (OutOfMemoryException)
+                {
+                    // Image.FromFile throws this for a file it cannot decode.
+                    Trace.WriteLine("Cannot show " + file);
+                    return;
+                }
                 if (previous != null)
                 {
                     previous.Dispose();

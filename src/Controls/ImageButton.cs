@@ -27,7 +27,7 @@ namespace Allemex.Controls
                     return;
 
                 m_autoSize = value;
-                if (AutoSize)
+                if (m_autoSize)
                 {
                     if (Image != null)
                     {

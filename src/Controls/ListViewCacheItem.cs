@@ -49,12 +49,12 @@ namespace Allemex.Controls
                 if (_imageIndex == value)
                     return;
 
-                if (_imageIndex < -1)
+                if (value < -1)
                     throw new ArgumentOutOfRangeException("value");
 
                 ListViewCache view = this.ListView as ListViewCache;
 
-                if (view != null && _imageIndex > view.LargeImageList.Images.Count)
+                if (view != null && value > view.LargeImageList.Images.Count)
                 {
                     // Ensure that index is valid - when images are removed item's index will not updated
                     _imageIndex = this.ListView.LargeImageList.Images.Count - 1;

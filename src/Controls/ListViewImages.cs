@@ -836,7 +836,7 @@ namespace Allemex.Controls
             // walks the first row to learn the row width, binary searches the rows, then steps
             // back row by row. For example, item tops of 0,0,0,0,100 break the first pass at index
             // 4, so each row holds 4 items.
-            Rectangle controlBounds = Bounds;
+            Rectangle controlBounds = ClientRectangle;
             Int32 itemCount = Items.Count;
 
             m_curTopItem = -1;
@@ -1032,9 +1032,12 @@ namespace Allemex.Controls
             }
 
             ListViewItem dragItem = (ListViewItem)e.Item;
-            // The drag image is the first dragged item's image. p is the cursor's offset inside
-            // the grabbed item, so the image stays under the pointer at the same spot.
-            if (m_drawDragImage && data[0].ImageIndex >= 0)
+            // The drag image is the first dragged item's image; a cached item keeps its index in
+            // its own ImageIndex. p is the cursor's offset inside the grabbed item, so the image
+            // stays under the pointer at the same spot.
+            ListViewCacheItem cacheItem = data[0] as ListViewCacheItem;
+            Int32 dragImageIndex = cacheItem != null ? cacheItem.ImageIndex : data[0].ImageIndex;
+            if (m_drawDragImage && dragImageIndex >= 0)
             {
                 Point p = PointToClient(Cursor.Position);
                 p.X = p.X - dragItem.Bounds.Left;
@@ -1042,7 +1045,7 @@ namespace Allemex.Controls
 
                 m_imageListDrag = new ImageListDrag();
                 m_imageListDrag.ImageList = LargeImageList;
-                m_imageListDrag.StartDrag(data[0].ImageIndex, p.X, p.Y);
+                m_imageListDrag.StartDrag(dragImageIndex, p.X, p.Y);
             }
             
             // DoDragDrop blocks until the drop ends, so the drag image is completed and cleared

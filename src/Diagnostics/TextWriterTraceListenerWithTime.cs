@@ -112,6 +112,13 @@ namespace Allemex.Diagnostics
 
         private void DoWrite(string message)
         {
+            // The indent level is global to all listeners. It is zeroed before the timestamp so the
+            // base class adds no indent, and the same width is written as spaces after the
+            // timestamp. Level 2 with IndentSize 4 gives 8 spaces.
+            int indentLevel = Trace.IndentLevel;
+            if (indentLevel > 0) {
+                Trace.IndentLevel = 0;
+            }
 
             if (MillisecondLevelDetail == false) {
                 Write((DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss - ", System.Globalization.CultureInfo.CurrentCulture)));
@@ -125,12 +132,7 @@ namespace Allemex.Diagnostics
             }
 
             // Write out indentation information with 0 padding
-            int indentLevel = Trace.IndentLevel;
             if (indentLevel > 0) {
-                // The indent level is global to all listeners. It is zeroed so the base class adds
-                // no indent, and the same width is written as spaces after the timestamp. Level 2
-                // with IndentSize 4 gives 8 spaces.
-                Trace.IndentLevel = 0;
                 string indentFormat = "{0,-" + (indentLevel * Trace.IndentSize) + ":G}{1}";
                 message = string.Format(CultureInfo.CurrentUICulture, indentFormat, string.Empty, message);
             }

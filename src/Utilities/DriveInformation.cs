@@ -39,7 +39,7 @@ namespace Allemex.Utilities
 				throw new ArgumentNullException("parentDirectory");
 			}
 			int len = parentDirectory.Length;
-			if (childDirectory.Length >= len)
+			if (childDirectory.Length > len)
 			{
 				if (General.SafeCompareStrings(parentDirectory, childDirectory.Substring(0, len), true))
 				{

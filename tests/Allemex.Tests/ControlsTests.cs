@@ -211,6 +211,17 @@ namespace Allemex.Tests
         }
 
         [Fact]
+        public void ImageButtonSizesItselfToItsImageWhenTurnedOn()
+        {
+            ImageButton button = new ImageButton();
+            button.Size = new Size(10, 10);
+            button.NormalImage = new Bitmap(64, 48);
+            Assert.Equal(new Size(10, 10), button.Size);
+            button.AutoSizeToImage = true;
+            Assert.Equal(new Size(64, 48), button.Size);
+        }
+
+        [Fact]
         public void ImageButtonCheckBoxTogglesAndRadioButtonOnlyTurnsOn()
         {
             using (Form form = new Form())

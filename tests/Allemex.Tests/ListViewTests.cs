@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Allemex.Controls;
@@ -144,6 +145,10 @@ namespace Allemex.Tests
                 Assert.Equal(1, ((ListViewCacheItem)list.Items[0]).ImageIndex);
 
                 ListViewCacheItem first = (ListViewCacheItem)list.Items[0];
+                // An index below -1 is refused; one past the images is clamped to the last.
+                Assert.Throws<ArgumentOutOfRangeException>(() => first.ImageIndex = -5);
+                first.ImageIndex = 40;
+                Assert.Equal(4, first.ImageIndex);
                 first.Text = "renamed";
                 list.DefaultImageIndex = 4;
                 list.UpdateItem(first);
@@ -249,6 +254,74 @@ namespace Allemex.Tests
                 TestSupport.Send(list, 0x0202, IntPtr.Zero, TestSupport.MakeLParam(1, 1));
 
                 Assert.All(list.Items.Cast<ListViewItem>(), item => Assert.True(item.Checked));
+            }
+        }
+
+        /// <summary>
+        /// Lets a test start an item drag, as the ListView does on a mouse drag, and read the top item.
+        /// </summary>
+        private class OpenList : ListViewImages
+        {
+            public int TopItemIndex { get { return FirstItemIndex; } }
+
+            public void DragItem(ListViewItem item)
+            {
+                OnItemDrag(new ItemDragEventArgs(MouseButtons.Left, item));
+            }
+        }
+
+        [Fact]
+        public void TopItemIsFoundInTheListsOwnCoordinates()
+        {
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(600, 340);
+                OpenList list = new OpenList();
+                list.Bounds = new Rectangle(200, 40, 400, 300);
+                list.View = View.LargeIcon;
+                list.LargeImageList = new ImageList();
+                list.LargeImageList.ImageSize = new Size(32, 32);
+                form.Controls.Add(list);
+                form.Show();
+                for (int i = 0; i < 9; i++)
+                {
+                    list.AddItem(new ListViewImagesItem("/images/" + i + ".png"));
+                }
+                list.RecalculateTopItem();
+                Assert.Equal(0, list.TopItemIndex);
+            }
+        }
+
+        [Fact]
+        public void DraggingACachedItemShowsItsImage()
+        {
+            using (Form form = new Form())
+            {
+                OpenList list = new OpenList();
+                list.AllowDragDrop = true;
+                list.DrawDragImage = true;
+                list.LargeImageList = new ImageList();
+                list.LargeImageList.Images.Add(new Bitmap(32, 32));
+                list.DefaultImageIndex = 0;
+                form.Controls.Add(list);
+                form.Show();
+                list.AddItem(new ListViewImagesItem("/images/a.png"));
+                list.Items[0].Selected = true;
+
+                // The drag image is kept only while the drag lasts. Another thread waits for it,
+                // then queues the button release that ends the drag's message loop.
+                FieldInfo dragImage = typeof(ListViewImages).GetField("m_imageListDrag", BindingFlags.NonPublic | BindingFlags.Instance);
+                bool shown = false;
+                Thread release = new Thread(() =>
+                {
+                    shown = SpinWait.SpinUntil(() => dragImage.GetValue(list) != null, 5000);
+                    TestSupport.Post(list, 0x0202, IntPtr.Zero, IntPtr.Zero);
+                });
+                release.Start();
+                list.DragItem(list.Items[0]);
+                release.Join();
+                Assert.True(shown);
+                Assert.Null(dragImage.GetValue(list));
             }
         }
 

@@ -34,11 +34,24 @@ namespace Allemex.Tests
         /// </summary>
         public static IntPtr Send(Control control, int msg, IntPtr wParam, IntPtr lParam)
         {
+            return (IntPtr)XplatUI("SendMessage", control, msg, wParam, lParam);
+        }
+
+        /// <summary>
+        /// Queues a message for the window, as input arrives, for the next message loop to take.
+        /// </summary>
+        public static void Post(Control control, int msg, IntPtr wParam, IntPtr lParam)
+        {
+            XplatUI("PostMessage", control, msg, wParam, lParam);
+        }
+
+        private static object XplatUI(string method, Control control, int msg, IntPtr wParam, IntPtr lParam)
+        {
             Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
             Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
-            MethodInfo send = xplat.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null,
+            MethodInfo call = xplat.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null,
                 new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
-            return (IntPtr)send.Invoke(null, new object[] { control.Handle, Enum.ToObject(msgType, msg), wParam, lParam });
+            return call.Invoke(null, new object[] { control.Handle, Enum.ToObject(msgType, msg), wParam, lParam });
         }
 
         public static IntPtr MakeLParam(int low, int high)

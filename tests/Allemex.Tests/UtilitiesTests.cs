@@ -44,6 +44,7 @@ namespace Allemex.Tests
         {
             Assert.True(DriveInformation.IsChildDirectoryOf("/Data/Photos/2020", "/data/photos"));
             Assert.False(DriveInformation.IsChildDirectoryOf("/data", "/data/photos"));
+            Assert.False(DriveInformation.IsChildDirectoryOf("/data/photos", "/data/photos"));
             Assert.False(DriveInformation.IsChildDirectoryOf("/other/photos", "/data/photos"));
         }
 
@@ -286,17 +287,20 @@ namespace Allemex.Tests
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             StringWriter writer = new StringWriter();
             TextWriterTraceListenerWithTime listener = new TextWriterTraceListenerWithTime(writer);
+            // In Trace.Listeners, as an App.config adds it, the listener's own indent follows Trace's.
+            Trace.Listeners.Add(listener);
             int indent = Trace.IndentLevel;
             try
             {
                 listener.WriteLine(TraceLevel.Info, "dropped");
                 listener.WriteLine(TraceLevel.Warning, "warned");
                 Trace.IndentLevel = 2;
-                listener.WriteLine("indented");
+                Trace.WriteLine("indented");
                 Assert.Equal(2, Trace.IndentLevel);
             }
             finally
             {
+                Trace.Listeners.Remove(listener);
                 Trace.IndentLevel = indent;
                 Thread.CurrentThread.CurrentCulture = culture;
             }
