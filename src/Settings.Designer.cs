@@ -39,6 +39,12 @@ namespace Allemex {
 			System.Configuration.SettingsProperty sp = new System.Configuration.SettingsProperty(key);
 			System.Configuration.SettingsPropertyValue spv = new System.Configuration.SettingsPropertyValue(sp);
 			spv.PropertyValue = itemValue;
+			// Default[key] finds only a key that Properties holds.
+			if ( Default.Properties[key] == null )
+			{
+				Default.Properties.Add(sp);
+			}
+			Default.PropertyValues.Remove(key);
 			Default.PropertyValues.Add(spv);
 		}
     }

@@ -31,7 +31,7 @@ namespace Allemex.NativeMethods
 			IntPtr lpSource, 
 			int dwMessageId, 
 			int dwLanguageId, 
-			string lpBuffer, 
+			StringBuilder lpBuffer, 
 			uint nSize, 
 			int argumentsLong);
 
@@ -157,7 +157,7 @@ namespace Allemex.NativeMethods
 		public static extern bool FindNextFile
 		(
 			IntPtr hndFindFile,     // Handle of search. Value was returned by a previously call to FindFirstFile.
-			[ In, Out, MarshalAs( UnmanagedType.LPStruct ) ] 
+			[ In, Out ] 
 			WIN32_FIND_DATA         lpFindFileData // Pointer to caller's allocated WIN32_FIND_DATA structure buffer.
 		);
 	

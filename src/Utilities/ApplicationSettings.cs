@@ -98,6 +98,7 @@ namespace Allemex.Utilities {
                 try {
                     return Convert.ToInt32(keyValue, System.Globalization.CultureInfo.InvariantCulture);
                 } catch (FormatException) {
+                } catch (OverflowException) {
                 }
             }
 
@@ -224,6 +225,8 @@ namespace Allemex.Utilities {
                 return defaultValue;
             } catch (FormatException) {
                 return defaultValue;
+            } catch (OverflowException) {
+                return defaultValue;
             }
         }
 
@@ -251,6 +254,8 @@ namespace Allemex.Utilities {
             } catch (InvalidCastException) {
                 return defaultValue;
             } catch (FormatException) {
+                return defaultValue;
+            } catch (OverflowException) {
                 return defaultValue;
             }
         }

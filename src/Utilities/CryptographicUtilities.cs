@@ -43,14 +43,16 @@ namespace Allemex.Utilities
             {
                 // Create a new instance of RSACryptoServiceProvider using the 
                 // key from RSAParameters.
-                RSACryptoServiceProvider RSAalg = new RSACryptoServiceProvider();
+                using (RSACryptoServiceProvider RSAalg = new RSACryptoServiceProvider())
+                using (SHA1CryptoServiceProvider hash = new SHA1CryptoServiceProvider())
+                {
+                    RSAalg.ImportParameters(key);
 
-                RSAalg.ImportParameters(key);
-
-                if (length==0)
-                    return RSAalg.SignData(dataToSign, new SHA1CryptoServiceProvider());
-                else
-                    return RSAalg.SignData(dataToSign, index,IndexToUse, new SHA1CryptoServiceProvider());
+                    if (length==0)
+                        return RSAalg.SignData(dataToSign, hash);
+                    else
+                        return RSAalg.SignData(dataToSign, index,IndexToUse, hash);
+                }
             }
             catch (CryptographicException ex)
             {
@@ -81,13 +83,15 @@ namespace Allemex.Utilities
             {
                 // Create a new instance of RSACryptoServiceProvider using the 
                 // key from RSAParameters.
-                RSACryptoServiceProvider RSAalg = new RSACryptoServiceProvider();
+                using (RSACryptoServiceProvider RSAalg = new RSACryptoServiceProvider())
+                using (SHA1CryptoServiceProvider hash = new SHA1CryptoServiceProvider())
+                {
+                    RSAalg.ImportParameters(key);
 
-                RSAalg.ImportParameters(key);
+                    // Verify the data using the signature and an instance of SHA1CryptoServiceProvider.
 
-                // Verify the data using the signature.  Pass a new instance of SHA1CryptoServiceProvider
-
-                return RSAalg.VerifyData(dataToVerify, new SHA1CryptoServiceProvider(), signedData);
+                    return RSAalg.VerifyData(dataToVerify, hash, signedData);
+                }
             }
             catch (CryptographicException ex)
             {

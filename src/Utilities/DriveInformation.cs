@@ -39,9 +39,13 @@ namespace Allemex.Utilities
 				throw new ArgumentNullException("parentDirectory");
 			}
 			int len = parentDirectory.Length;
-			if (childDirectory.Length > len)
+			char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+			// The child must go on past the parent with a folder of its own: /data/photos2 and
+			// /data/photos/ are not children of /data/photos.
+			if (childDirectory.TrimEnd(separators).Length > len)
 			{
-				if (General.SafeCompareStrings(parentDirectory, childDirectory.Substring(0, len), true))
+				if (General.SafeCompareStrings(parentDirectory, childDirectory.Substring(0, len), true)
+					&& (parentDirectory.TrimEnd(separators).Length < len || Array.IndexOf(separators, childDirectory[len]) >= 0))
 				{
 					return true;
 				}
@@ -308,7 +312,8 @@ namespace Allemex.Utilities
 			// any other exception reaches the caller.
 			try
 			{
-				Directory.GetDirectories(driveLetter);
+				// A bare letter such as C names the drive's root, C:\.
+				Directory.GetDirectories(driveLetter.Length == 1 ? driveLetter + ":\\" : driveLetter);
 				// OK, ready
 				return true;
 			}

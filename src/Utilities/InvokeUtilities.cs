@@ -102,7 +102,10 @@ namespace Allemex.Utilities
             }
             catch (Exception exception)
             {
-                // Pass the exception back to the caller.
+                // Pass the exception back to the caller: a handler's own exception comes wrapped
+                // by DynamicInvoke, any other as it is.
+                if (exception.InnerException == null)
+                    throw;
                 throw exception.InnerException;
             }
         }

@@ -73,11 +73,10 @@ namespace Allemex.Utilities
                 //--- for this object from executing a second time.
                 if (disposing) {
                     GC.SuppressFinalize(this);
-                } else {
-                    if (m_parent != null) {
-                        m_parent.HandleCreated -= new EventHandler(parent_HandleCreated);
-                        m_parent.HandleDestroyed -= new EventHandler(parent_HandleDestroyed);
-                    }
+                }
+                if (m_parent != null) {
+                    m_parent.HandleCreated -= new EventHandler(parent_HandleCreated);
+                    m_parent.HandleDestroyed -= new EventHandler(parent_HandleDestroyed);
                 }
             }
         }
@@ -105,8 +104,12 @@ namespace Allemex.Utilities
 
         /// Manual call to cease watching the shell for renames or deletes
         public void Stop() {
-            // m_started is cleared only if deregistration succeeds.
+            // m_started is cleared unless deregistration fails, also when nothing was registered
+            // yet because the handle does not exist.
             UnregisterChangeNotify();
+            if (m_notifyID == 0) {
+                m_started = false;
+            }
         }
 
 
@@ -160,13 +163,12 @@ namespace Allemex.Utilities
                 return false;
             }
 
-            // On failure the id and m_started are kept, so a later call can retry.
+            // On failure the id is kept, so a later call can retry.
             if (!Shell32.SHChangeNotifyDeregister(m_notifyID)) {
                 return false;
             }
 
             m_notifyID = 0;
-            m_started = false;
             return true;
         }
 
@@ -240,8 +242,8 @@ namespace Allemex.Utilities
 
 
         void parent_HandleDestroyed(object sender, EventArgs e) {
-            // Deregister while the window still exists. A successful deregistration also clears
-            // m_started.
+            // Deregister while the window still exists. m_started is kept, so parent_HandleCreated
+            // registers again against the re-created window.
             UnregisterChangeNotify();
             ReleaseHandle();
         }

@@ -59,9 +59,10 @@ namespace Allemex.Utilities {
                 serializer.Serialize(sw, dataGraph);
             }
             catch(Exception) {
-                // Failures are not rethrown. They are written to the console and the method
-                // returns normally.
+                // As in Deserialize, failures reach the caller after they are written to the
+                // console.
                 System.Console.WriteLine("Unable to serialize data");
+                throw;
             }
             finally {
                 if(sw != null) {
@@ -119,7 +120,7 @@ namespace Allemex.Utilities {
             }
             catch(Exception ex) {
                 System.Console.WriteLine(ex);
-                // Unlike the file Serialize, failures here reach the caller after logging.
+                // Failures here reach the caller after logging.
                 throw;
             }
             finally {

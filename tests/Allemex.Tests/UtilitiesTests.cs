@@ -46,6 +46,8 @@ namespace Allemex.Tests
             Assert.False(DriveInformation.IsChildDirectoryOf("/data", "/data/photos"));
             Assert.False(DriveInformation.IsChildDirectoryOf("/data/photos", "/data/photos"));
             Assert.False(DriveInformation.IsChildDirectoryOf("/other/photos", "/data/photos"));
+            Assert.False(DriveInformation.IsChildDirectoryOf("/data/photos2", "/data/photos"));
+            Assert.True(DriveInformation.IsChildDirectoryOf("/data/photos/2020", "/data/photos/"));
         }
 
         [Fact]
@@ -93,6 +95,48 @@ namespace Allemex.Tests
                 Assert.Equal("/media/usb", seen.DriveLetter);
                 Assert.True(seen.Inserted);
             }
+        }
+
+        private class ParentForm : Form
+        {
+            public void Recreate() { RecreateHandle(); }
+            public void Destroy() { DestroyHandle(); }
+        }
+
+        [Fact]
+        public void SystemVolumeMonitorRegistersWhileStartedAndNotAfterStopOrDispose()
+        {
+            FieldInfo notifyId = typeof(SystemVolumeMonitor).GetField("m_notifyID", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (ParentForm form = new ParentForm())
+            {
+                SystemVolumeMonitor monitor = new SystemVolumeMonitor(form);
+                monitor.Start();
+                form.Recreate();
+                Assert.NotEqual(0u, (uint)notifyId.GetValue(monitor));
+
+                form.Destroy();
+                monitor.Start();
+                monitor.Stop();
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                Assert.Equal(0u, (uint)notifyId.GetValue(monitor));
+
+                monitor.Start();
+                monitor.Dispose();
+                form.Recreate();
+                Assert.Equal(0u, (uint)notifyId.GetValue(monitor));
+            }
+        }
+
+        [Fact]
+        public void SettingsValueSetUnderAKeyIsReadBack()
+        {
+            Type settings = typeof(DriveInformation).Assembly.GetType("Allemex.Settings");
+            MethodInfo setValue = settings.GetMethod("SetValue");
+            MethodInfo getValue = settings.GetMethod("GetValue");
+            setValue.Invoke(null, new object[] { "LastFolder", "/data" });
+            setValue.Invoke(null, new object[] { "LastFolder", "/data/photos" });
+            Assert.Equal("/data/photos", getValue.Invoke(null, new object[] { "LastFolder" }));
+            Assert.Null(getValue.Invoke(null, new object[] { "Missing" }));
         }
     
         [Fact]
@@ -254,6 +298,7 @@ namespace Allemex.Tests
             EventHandler handler = (sender, e) => { throw new InvalidOperationException("handler"); };
             InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => InvokeUtilities.InvokeEvent(handler, this, EventArgs.Empty));
             Assert.Equal("handler", error.Message);
+            Assert.Throws<TargetParameterCountException>(() => InvokeUtilities.InvokeEvent(new Action(() => { }), EventArgs.Empty));
         }
 
         public class Album
@@ -278,6 +323,7 @@ namespace Allemex.Tests
             Album fromString = (Album)XmlSerialize.DeserializeString(text, typeof(Album));
             Assert.Equal(album.Files, fromString.Files);
             Assert.Throws<FileNotFoundException>(() => XmlSerialize.Deserialize(file + ".missing", typeof(Album)));
+            Assert.Throws<DirectoryNotFoundException>(() => XmlSerialize.Serialize(Path.Combine(file + ".missing", "album.xml"), album));
         }
 
         [Fact]
