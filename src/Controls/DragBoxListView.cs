@@ -242,6 +242,9 @@ namespace Allemex.Controls
 
             RectangleF[] newScan = r1.GetRegionScans(g.Transform);
             RectangleF[] oldScan = r2.GetRegionScans(g.Transform);
+            g.Dispose();
+            r1.Dispose();
+            r2.Dispose();
 
             Rectangle[] arrNew = null;
             Rectangle[] arrOld = null;

@@ -127,6 +127,7 @@ namespace Allemex.Controls
                                     m_controlButtonPressed.State = ControlButtonState.Up;
                                     m_controlButtonPressed.Invalidate(g);
                                 }
+                                g.Dispose();
                                 m_controlButtonPressed = button;
                                 return;
                             }
@@ -306,7 +307,6 @@ namespace Allemex.Controls
             {
                 button = new ControlButton();
                 m_controlButtons.Add(type, button);
-                m_controlButtons.Remove(type);
             }
             else
             {
@@ -350,9 +350,10 @@ namespace Allemex.Controls
             // Calculate sizes and client area size using graphical elements from external files.
             Image image = GetGraphic(GraphicFormImageLocation.TopMiddle);
             Image rightImage = GetGraphic(GraphicFormImageLocation.TopRight);
+            Image leftImage = GetGraphic(GraphicFormImageLocation.TopLeft);
 
             //only draw a form if it has all the external graphical elements
-            if (image != null && rightImage != null)
+            if (image != null && rightImage != null && leftImage != null)
             {
                 Rectangle source = new Rectangle(0, 0, this.Width, image.Height);
                 Rectangle source2 = new Rectangle(0, 0, image.Width - 1, image.Height);
@@ -365,10 +366,11 @@ namespace Allemex.Controls
                 graphics.FillRectangle(backgroundBrush, 0, surroundArea.Bottom, SystemInformation.FrameBorderSize.Height, this.Height - surroundArea.Bottom);
                 graphics.FillRectangle(backgroundBrush, this.Width - SystemInformation.FrameBorderSize.Height, surroundArea.Bottom, SystemInformation.FrameBorderSize.Height, this.Height - surroundArea.Bottom);
                 graphics.FillRectangle(backgroundBrush, 0, this.Height - SystemInformation.FrameBorderSize.Height, this.Width, SystemInformation.FrameBorderSize.Height);
+                backgroundBrush.Dispose();
 
                 // Draw the titlebar background and buttons
                 graphics.DrawImage(image, source, source2, GraphicsUnit.Pixel);
-                graphics.DrawImage(m_titlebarImages[GraphicFormImageLocation.TopLeft], 0, 0);
+                graphics.DrawImage(leftImage, 0, 0);
                 graphics.DrawImage(rightImage, this.Width - rightImage.Width, 0);
 
                 // Check whether we need to draw the an icon for the application
@@ -392,6 +394,8 @@ namespace Allemex.Controls
                     button.Invalidate(graphics);
                 }
             }
+            graphics.Dispose();
+            Win32.ReleaseDC(handle, pHandle);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Allemex.Controls
         /// <summary>
         /// Gets or sets a value indicating what the image button should behave like - CheckBox, RadioButton, or Button when drawing.
         /// </summary>
-        [DefaultValue(false)]
+        [DefaultValue(ImageButtonStyle.Button)]
         public ImageButtonStyle ButtonStyle
         {
             get { return m_buttonStyle; }
@@ -236,14 +236,14 @@ namespace Allemex.Controls
 
             m_pressed = false;
             // Entered is recomputed from the release point, so a release outside the control
-            // raises neither CheckedChanged nor Click.
+            // raises no Click.
             m_entered = (ClientRectangle.Contains(new Point(e.X, e.Y)));
 
             Boolean oldValue = m_selected;
-            // Button and CheckBox styles toggle on every left release, including a release outside
-            // the control. A radio button only turns on, only when released inside, and a click
-            // never turns it off.
-            if (m_buttonStyle != ImageButtonStyle.RadioButton || (!m_selected && m_entered))
+            // Button and CheckBox styles toggle on every left release that CanToggle allows,
+            // including a release outside the control. A radio button only turns on, only when
+            // released inside, and a click never turns it off.
+            if (CanToggle && (m_buttonStyle != ImageButtonStyle.RadioButton || (!m_selected && m_entered)))
             {
                 m_selected = !m_selected;
             }
@@ -252,12 +252,12 @@ namespace Allemex.Controls
             RefreshLayout();
             base.OnMouseUp(e);
 
-            // A check box raises CheckedChanged on every release inside the control. A radio
-            // button raises it only when the value actually changed. Button style raises nothing
-            // here.
+            // A check box raises CheckedChanged on every release that toggled it, outside the
+            // control too. A radio button raises it only when the value actually changed inside.
+            // Button style raises nothing here.
             if (m_buttonStyle == ImageButtonStyle.CheckBox)
             {
-                if (m_entered && CheckedChanged != null)
+                if (oldValue != m_selected && CheckedChanged != null)
                 {
                     CheckedChanged(this, EventArgs.Empty);
                 }
@@ -275,6 +275,14 @@ namespace Allemex.Controls
             {
                 OnClick(e);
             }
+        }
+
+        /// <summary>
+        /// Gets whether a left release may toggle Selected.
+        /// </summary>
+        protected virtual Boolean CanToggle
+        {
+            get { return true; }
         }
 
         /// <summary>
@@ -689,7 +697,8 @@ namespace Allemex.Controls
             {
                 // The image is stretched over the whole client area, and the text is centred on
                 // top of it, shifted by TextOffset.
-                e.Graphics.DrawImage(this.Image, this.ClientRectangle);
+                if (this.Image != null)
+                    e.Graphics.DrawImage(this.Image, this.ClientRectangle);
                 using (Brush b = new SolidBrush(this.ForeColor))
                 {
                     Rectangle renderBounds = this.ClientRectangle;
@@ -698,6 +707,7 @@ namespace Allemex.Controls
                     format.Alignment = StringAlignment.Center;
                     format.LineAlignment = StringAlignment.Center;
                     e.Graphics.DrawString(this.Text, this.Font, b, renderBounds, format);
+                    format.Dispose();
                 }
             }
             else
@@ -717,6 +727,14 @@ namespace Allemex.Controls
 			}
 
 			base.OnClick(e);
+		}
+
+		/// <summary>
+		/// A button shown disabled in HandleDisabled mode does not toggle either.
+		/// </summary>
+		protected override Boolean CanToggle
+		{
+			get { return !(m_handleDisabled && !m_internalEnabled); }
 		}
         #endregion
 

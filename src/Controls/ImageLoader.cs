@@ -185,6 +185,13 @@ namespace Allemex.Controls
             int index = 0;
             int lastTop = -1;
 
+            // Items loaded by an earlier run are done already.
+            foreach (ImageLoadItem loadedItem in list) {
+                if (loadedItem.Loaded) {
+                    loadedCount++;
+                }
+            }
+
             // An empty list ends at once. Example with 5 items and CurrentTop 3: the order is 3,
             // 4, 0, 1, 2.
             while (loadedCount < list.Count) {

@@ -126,6 +126,8 @@ namespace Allemex.Controls
         {
             if (info == null)
                 throw new ArgumentNullException("info");
+            // The base item's data first, which the deserialization constructor reads back.
+            Serialize(info, context);
             info.AddValue("cache_ImageIndex", _imageIndex);
         }
 

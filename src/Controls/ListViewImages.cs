@@ -651,9 +651,9 @@ namespace Allemex.Controls
                     loadedItem.ImageIndex = LargeImageList.Images.Add(e.Item.Image, Color.Transparent);
                 }
 
-                // The control repaints here only when it uses UserPaint, and then only for item 0.
+                // The control repaints the loaded item here only when it uses UserPaint.
                 Boolean paintInvalidated = GetStyle(ControlStyles.UserPaint);
-                if (paintInvalidated && loadedItem.Index == 0)
+                if (paintInvalidated)
                 {
                     Invalidate(this.GetItemRect(loadedItem.Index));
                 }

@@ -213,6 +213,11 @@ namespace Allemex.Controls
                 if (_horizontalScrollbar.Visible) 
                     masterBounds.Height += _horizontalScrollbar.Height;
                 
+                // A vertical bar that is already shown covers the right of the view, so its width is
+                // added to the content width before the range is set.
+                if (_verticalScrollbar.Visible) 
+                    masterBounds.Width += _verticalScrollbar.Width;
+
                 _horizontalScrollbar.Visible = true;
                 _horizontalScrollbar.Minimum = 0;
                 // LargeChange is the visible width and Maximum the content width. With content 800
@@ -236,9 +241,6 @@ namespace Allemex.Controls
 
             if (_autoScroll && masterBounds.Height > ClientRectangle.Height)
             {
-                if (_verticalScrollbar.Visible) 
-                    masterBounds.Width += _verticalScrollbar.Width;
-                
                 _verticalScrollbar.Visible = true;
                 _verticalScrollbar.Minimum = 0;
                 _verticalScrollbar.LargeChange = ClientRectangle.Height;
@@ -335,17 +337,18 @@ namespace Allemex.Controls
         private void m_horizontalScrollbar_ValueChanged(object sender, EventArgs e)
         {
             // Only the change since the last applied value is moved, so children never shift twice
-            // for one step.
+            // for one step. The value is recorded before the move, because moving a child can
+            // recompute the bars and change the value again from inside this handler.
             int amount = _horizontalScrollbar.Value - _previousHorizontal;
-            ScrollControlsX(amount);
             _previousHorizontal = _horizontalScrollbar.Value;
+            ScrollControlsX(amount);
         }
 
         private void m_verticalScrollbar_ValueChanged(object sender, EventArgs e)
         {
             int amount = _verticalScrollbar.Value - _previousVertical;
-            ScrollControlsY(amount);
             _previousVertical = _verticalScrollbar.Value;
+            ScrollControlsY(amount);
         }
 
         #endregion

@@ -20,6 +20,7 @@ namespace Allemex.Controls
         private Color ImageCanvasPanelBottomColor = Color.FromArgb(157, 157, 157);
 
         private PreviewPicture pictPreviewCentralView;
+        private Control _resizeParent;
 
         #region Properties
 
@@ -115,6 +116,8 @@ namespace Allemex.Controls
             // The base class sets Opaque, so this fill must cover the whole control.
             LinearGradientBrush gradientBrush = new LinearGradientBrush(new Point(0, 0), new Point(Width, Height), ImageCanvasPanelTopColor, ImageCanvasPanelBottomColor);
             e.Graphics.FillRectangle(gradientBrush, 0, 0, Width, Height);
+            gradientBrush.Dispose();
+            base.OnPaint(e);
 		}
 
         private void InitializeComponent()
@@ -222,6 +225,10 @@ namespace Allemex.Controls
 
         private void SingleImageView_ParentChanged(object sender, EventArgs e)
         {
+            // The handler moves with the view: the parent it leaves no longer refits it.
+            if (_resizeParent != null) 
+                _resizeParent.Resize -= new EventHandler(this.Parent_Resize);
+            _resizeParent = Parent;
             if (Parent == null) 
                 return;
 

@@ -466,7 +466,10 @@ namespace Allemex.Controls
         /// </summary>
         public void NavigateBack()
         {
-            // Unlike NavigateNext, this does not check whether the back button is enabled.
+            // Like NavigateNext, this respects the button state, so it stops on the first page.
+            if (btnPrevious.Enabled == false)
+                return;
+
             Navigate(false);
         }
 
@@ -519,11 +522,15 @@ namespace Allemex.Controls
 
             try
             {
-                // A missing, unreadable or malformed file leaves Properties as it was. Only IO and
-                // XML errors are swallowed here.
+                // A missing, unreadable or malformed file leaves Properties as it was. Only IO,
+                // access and XML errors are swallowed here.
                 doc.Load(propFile);
             }
             catch (IOException)
+            {
+                return;
+            }
+            catch (UnauthorizedAccessException)
             {
                 return;
             }

@@ -95,6 +95,9 @@ namespace Allemex.NativeMethods
         public static extern IntPtr GetWindowDC(IntPtr hWnd);
 
         [DllImport("user32.dll")]
+        public static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+        [DllImport("user32.dll")]
         public static extern IntPtr SendMessage(IntPtr hWnd, LVM msg, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll")]

@@ -76,6 +76,14 @@ void *GetWindowDC(uintptr_t hwnd)
     return graphics;
 }
 
+/* Frees the graphics that GetWindowDC made. */
+int ReleaseDC(uintptr_t hwnd, void *dc)
+{
+    (void)hwnd;
+    int (*delete_graphics)(void *) = symbol("libgdiplus.so.0", "GdipDeleteGraphics");
+    return dc && delete_graphics && delete_graphics(dc) == 0;
+}
+
 short GetKeyState(int key)
 {
     (void)key;

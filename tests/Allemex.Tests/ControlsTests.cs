@@ -87,6 +87,30 @@ namespace Allemex.Tests
         }
     
         [Fact]
+        public void GraphicFormDrawsAnAddedButtonAndNoTitleBarWithoutItsLeftImage()
+        {
+            using (GraphicForm form = new GraphicForm())
+            {
+                form.StartPosition = FormStartPosition.Manual;
+                form.Bounds = new Rectangle(50, 50, 300, 200);
+                form.Load += (sender, e) =>
+                {
+                    form.AddImage(GraphicFormImageLocation.TopMiddle, TestSupport.Filled(16, 24, Color.Blue));
+                    form.AddImage(GraphicFormImageLocation.TopRight, TestSupport.Filled(8, 24, Color.Navy));
+                    form.AddButtonImages(ControlButtonType.System, TestSupport.Filled(16, 14, Color.Lime), TestSupport.Filled(16, 14, Color.Lime), TestSupport.Filled(16, 14, Color.Lime));
+                };
+                form.Show();
+                Application.DoEvents();
+                // Without its left image the title bar is not drawn.
+                TestSupport.Send(form, 0x0085, new IntPtr(1), IntPtr.Zero); // WM_NCPAINT
+
+                form.AddImage(GraphicFormImageLocation.TopLeft, TestSupport.Filled(8, 24, Color.Red));
+                TestSupport.Send(form, 0x0085, new IntPtr(1), IntPtr.Zero);
+                Assert.Equal(Color.Lime.ToArgb(), TestSupport.ScreenPixel(form.Location + new Size(2, 2)).ToArgb());
+            }
+        }
+
+        [Fact]
         public void ControlButtonClicksOnlyWhenReleasedInside()
         {
             ControlButton button = new ControlButton();
@@ -222,6 +246,19 @@ namespace Allemex.Tests
         }
 
         [Fact]
+        public void ImageButtonWithATextOffsetPaintsItsTextWithoutAnImage()
+        {
+            using (ImageButton button = new ImageButton())
+            using (Bitmap bitmap = new Bitmap(60, 30))
+            {
+                button.Size = bitmap.Size;
+                button.Text = "OK";
+                button.TextOffset = new Point(2, 2);
+                button.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+            }
+        }
+
+        [Fact]
         public void ImageButtonCheckBoxTogglesAndRadioButtonOnlyTurnsOn()
         {
             using (Form form = new Form())
@@ -254,11 +291,20 @@ namespace Allemex.Tests
                 Assert.True(radio.Selected);
                 Assert.Equal(1, radioChanges);
 
-                // A release outside still toggles a check box, but raises neither event.
+                // A release outside still toggles a check box, and tells its listeners, but is no click.
                 Mouse(check, 0x0201, 5, 5);
                 Mouse(check, 0x0202, 90, 90);
                 Assert.True(check.Selected);
-                Assert.Equal(2, checkChanges);
+                Assert.Equal(3, checkChanges);
+                Assert.Equal(2, clicks);
+
+                // Shown disabled, a check box neither toggles nor clicks.
+                check.HandleDisabled = true;
+                check.ImageEnabled = false;
+                Mouse(check, 0x0201, 5, 5);
+                Mouse(check, 0x0202, 5, 5);
+                Assert.True(check.Selected);
+                Assert.Equal(3, checkChanges);
                 Assert.Equal(2, clicks);
             }
         }
@@ -333,6 +379,8 @@ namespace Allemex.Tests
                 container.UpdateScrollPosition(1000, -50);
                 Assert.Equal(new Point(bar.Maximum - bar.LargeChange, 0), container.ScrollPosition);
                 Assert.Equal(-container.ScrollPosition.X, content.Left);
+                // Scrolled to the end, the content's right edge meets the vertical bar.
+                Assert.Equal(container.ClientSize.Width - container.VerticalScrollBarSize.Width, content.Right);
                 container.UpdateScrollPosition(-30, 0);
                 Assert.Equal(bar.Maximum - bar.LargeChange - 30, container.ScrollPosition.X);
                 Assert.Equal(-container.ScrollPosition.X, content.Left);

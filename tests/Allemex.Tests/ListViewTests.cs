@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using Allemex.Controls;
@@ -154,6 +155,16 @@ namespace Allemex.Tests
                 list.UpdateItem(first);
                 Assert.Equal("a.png", first.Text);
                 Assert.Equal(4, first.ImageIndex);
+                // A serialized item comes back with its text and its cached index.
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Serialize(stream, first);
+                    stream.Position = 0;
+                    ListViewCacheItem copy = (ListViewCacheItem)formatter.Deserialize(stream);
+                    Assert.Equal("a.png", copy.Text);
+                    Assert.Equal(4, copy.ImageIndex);
+                }
                 locked.Checked = true;
                 list.UpdateItem(locked);
                 Assert.False(locked.Checked);
@@ -219,6 +230,11 @@ namespace Allemex.Tests
                 };
                 loader.LoadImages(items);
                 Assert.True(done.WaitOne(10000));
+
+                // A list that is loaded already ends at once.
+                Assert.True(TestSupport.Pump(() => !loader.Loading));
+                loader.LoadImages(items.Take(5).ToList());
+                Assert.True(TestSupport.Pump(() => !loader.Loading, 3000));
             }
             // The missing file counts as done, but it is not marked loaded and gets no image.
             Assert.Equal(new[] { 0, 3, 4, 5, 1, 2 }, order);

@@ -94,10 +94,18 @@ namespace Allemex.Tests
         {
             control.Refresh();
             Application.DoEvents();
+            return ScreenPixel(control.PointToScreen(point));
+        }
+
+        /// <summary>
+        /// The colour on screen at a point of the screen, as it is shown now.
+        /// </summary>
+        public static Color ScreenPixel(Point screenPoint)
+        {
             using (Bitmap shown = new Bitmap(1, 1))
             using (Graphics graphics = Graphics.FromImage(shown))
             {
-                graphics.CopyFromScreen(control.PointToScreen(point), Point.Empty, shown.Size);
+                graphics.CopyFromScreen(screenPoint, Point.Empty, shown.Size);
                 return shown.GetPixel(0, 0);
             }
         }
