@@ -167,17 +167,17 @@ namespace Allemex.Controls
             ListViewItem item = GetItemAt(point.X, point.Y);
             Rectangle rect;
             Rectangle labelRect;
-            Rectangle rectangle2;
+            Rectangle iconAndLabel;
             // If the user clicks on the ListViewItem we won't start the drag
             // select rectangle tracker.
             if (item != null)
             {
                 rect = GetItemRect(item.Index, ItemBoundsPortion.Icon);
                 labelRect = GetItemRect(item.Index, ItemBoundsPortion.Label);
-                rectangle2 = Rectangle.Union(rect, labelRect);
+                iconAndLabel = Rectangle.Union(rect, labelRect);
                 // A press on an item's icon or label is left to the ListView. A press elsewhere in
                 // its row, or on empty space, starts the rubber band.
-                if (rectangle2.Contains(point))
+                if (iconAndLabel.Contains(point))
                 {
                     return;
                 }
@@ -186,7 +186,7 @@ namespace Allemex.Controls
             {
                 rect = GetItemRect(0, ItemBoundsPortion.Icon);
                 labelRect = GetItemRect(0, ItemBoundsPortion.Label);
-                rectangle2 = Rectangle.Union(rect, labelRect);
+                iconAndLabel = Rectangle.Union(rect, labelRect);
             }
 
             Capture = true;

@@ -341,11 +341,11 @@ namespace Allemex.Controls
         /// <summary>
         /// Draws the title bar.
         /// </summary>
-        /// <param name="handle"> Handle to the DC which constitutes the title bar area.</param>
+        /// <param name="handle">Handle to the window whose title bar is drawn.</param>
         private void DrawTitleBar(IntPtr handle)
         {
-            IntPtr pHandle = Win32.GetWindowDC(handle);
-            Graphics graphics = Graphics.FromHdc(pHandle);
+            IntPtr hdc = Win32.GetWindowDC(handle);
+            Graphics graphics = Graphics.FromHdc(hdc);
 
             // Calculate sizes and client area size using graphical elements from external files.
             Image image = GetGraphic(GraphicFormImageLocation.TopMiddle);
@@ -355,8 +355,8 @@ namespace Allemex.Controls
             //only draw a form if it has all the external graphical elements
             if (image != null && rightImage != null && leftImage != null)
             {
-                Rectangle source = new Rectangle(0, 0, this.Width, image.Height);
-                Rectangle source2 = new Rectangle(0, 0, image.Width - 1, image.Height);
+                Rectangle destination = new Rectangle(0, 0, this.Width, image.Height);
+                Rectangle source = new Rectangle(0, 0, image.Width - 1, image.Height);
 
                 Rectangle surroundArea = new Rectangle(0, 0, this.Width, SystemInformation.CaptionHeight + SystemInformation.FrameBorderSize.Height);
 
@@ -369,7 +369,7 @@ namespace Allemex.Controls
                 backgroundBrush.Dispose();
 
                 // Draw the titlebar background and buttons
-                graphics.DrawImage(image, source, source2, GraphicsUnit.Pixel);
+                graphics.DrawImage(image, destination, source, GraphicsUnit.Pixel);
                 graphics.DrawImage(leftImage, 0, 0);
                 graphics.DrawImage(rightImage, this.Width - rightImage.Width, 0);
 
@@ -395,7 +395,7 @@ namespace Allemex.Controls
                 }
             }
             graphics.Dispose();
-            Win32.ReleaseDC(handle, pHandle);
+            Win32.ReleaseDC(handle, hdc);
         }
 
         /// <summary>

@@ -325,19 +325,19 @@ namespace Allemex.Controls
             // Several patterns can be joined with '|'. For example, "*.png|*.jpg" runs two
             // GetFiles searches, and a file that matches both patterns is listed twice.
             String[] filters = filter.Split('|');
-            ArrayList dirInfo = new ArrayList();
+            ArrayList matchedFiles = new ArrayList();
             foreach (String filt in filters)
             {
-                dirInfo.AddRange(Directory.GetFiles(directory, filt));
+                matchedFiles.AddRange(Directory.GetFiles(directory, filt));
             }
 
             // files stays null when nothing matched. LoadImages_Internal then clears the view and
             // adds nothing.
             String[] files = null;
-            if (dirInfo.Count > 0)
+            if (matchedFiles.Count > 0)
             {
-                files = new String[dirInfo.Count];
-                dirInfo.CopyTo(files);
+                files = new String[matchedFiles.Count];
+                matchedFiles.CopyTo(files);
             }
             LoadImages_Internal(files, null, labelStyle);
         }
@@ -707,13 +707,13 @@ namespace Allemex.Controls
 
         #region LoadImage Helpers
 
-        private void LoadImages_Internal(String[] files, String[] customLabels, LabelStyle labelStyles)
+        private void LoadImages_Internal(String[] files, String[] customLabels, LabelStyle labelStyle)
         {
-            LoadImages_Internal(files, customLabels, labelStyles, true);
+            LoadImages_Internal(files, customLabels, labelStyle, true);
         }
 
 
-        private void LoadImages_Internal(String[] files, String[] customLabels, LabelStyle labelStyles, Boolean clearCurrentContents)
+        private void LoadImages_Internal(String[] files, String[] customLabels, LabelStyle labelStyle, Boolean clearCurrentContents)
         {
             if (clearCurrentContents)
             {
@@ -726,7 +726,7 @@ namespace Allemex.Controls
             }
             // This check runs after the clear, so a failing call still leaves the view empty.
             // CustomList also needs customLabels to be at least as long as files.
-            if (customLabels == null && labelStyles == LabelStyle.CustomList)
+            if (customLabels == null && labelStyle == LabelStyle.CustomList)
             {
                 throw new ArgumentException(Resources.Error_ListViewImages_LoadImages_Internal_NullCustomLabel, "customLabels");
             }
@@ -739,7 +739,7 @@ namespace Allemex.Controls
 
                 for (int i = 0; i < files.Length; i++)
                 {
-                    switch (labelStyles)
+                    switch (labelStyle)
                     {
                         case LabelStyle.FileName:
                             label = Path.GetFileNameWithoutExtension(files[i]);

@@ -186,16 +186,16 @@ namespace Allemex.Controls
             Controls.Add(_horizontalScrollbar);
             Controls.Add(_verticalScrollbar);
 
-            _horizontalScrollbar.ValueChanged += new EventHandler(m_horizontalScrollbar_ValueChanged);
-            _verticalScrollbar.ValueChanged += new EventHandler(m_verticalScrollbar_ValueChanged);
+            _horizontalScrollbar.ValueChanged += new EventHandler(_horizontalScrollbar_ValueChanged);
+            _verticalScrollbar.ValueChanged += new EventHandler(_verticalScrollbar_ValueChanged);
         }
 
         private void UpdateScrollSituation()
         {
             // This is the fraction of travel, kept so a resize preserves the relative position. At
             // 250 of 500 it is 0.5, and after the range grows to 700 it becomes 350.
-            float currentHorzPia = (float)_horizontalScrollbar.Value / (float)(_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange);
-            float currentVertPia = (float)_verticalScrollbar.Value / (float)(_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange);
+            float currentHorizontalFraction = (float)_horizontalScrollbar.Value / (float)(_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange);
+            float currentVerticalFraction = (float)_verticalScrollbar.Value / (float)(_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange);
             // Starting at the origin makes the union run from (0,0) to the furthest child edge, so
             // leading empty space counts as content.
             Rectangle masterBounds = new Rectangle(0, 0, 0, 0);
@@ -228,8 +228,8 @@ namespace Allemex.Controls
 
                 // The relative position is restored only when the view was scrolled past the
                 // start.
-                if (currentHorzPia > 0) 
-                    _horizontalScrollbar.Value = (int)((_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange) * currentHorzPia);
+                if (currentHorizontalFraction > 0) 
+                    _horizontalScrollbar.Value = (int)((_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange) * currentHorizontalFraction);
             }
             else
             {
@@ -247,8 +247,8 @@ namespace Allemex.Controls
                 _verticalScrollbar.Maximum = masterBounds.Height;
                 _verticalScrollbar.SmallChange = 24;
 
-                if (currentVertPia > 0) 
-                    _verticalScrollbar.Value = (int)((_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange) * currentVertPia);
+                if (currentVerticalFraction > 0) 
+                    _verticalScrollbar.Value = (int)((_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange) * currentVerticalFraction);
             }
             else
             {
@@ -334,7 +334,7 @@ namespace Allemex.Controls
             UpdateScrollSituation();
         }
 
-        private void m_horizontalScrollbar_ValueChanged(object sender, EventArgs e)
+        private void _horizontalScrollbar_ValueChanged(object sender, EventArgs e)
         {
             // Only the change since the last applied value is moved, so children never shift twice
             // for one step. The value is recorded before the move, because moving a child can
@@ -344,7 +344,7 @@ namespace Allemex.Controls
             ScrollControlsX(amount);
         }
 
-        private void m_verticalScrollbar_ValueChanged(object sender, EventArgs e)
+        private void _verticalScrollbar_ValueChanged(object sender, EventArgs e)
         {
             int amount = _verticalScrollbar.Value - _previousVertical;
             _previousVertical = _verticalScrollbar.Value;

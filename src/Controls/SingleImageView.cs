@@ -50,9 +50,9 @@ namespace Allemex.Controls
             set
             {
                 pictPreviewCentralView.ViewScale = value;
-                // Zooming uses UpdateImageLocation2, so an axis without a centering offset keeps
-                // its scrolled position.
-                UpdateImageLocation2();
+                // Zooming uses UpdateZoomedImageLocation, so an axis without a centering offset
+                // keeps its scrolled position.
+                UpdateZoomedImageLocation();
             }
         }
 
@@ -277,7 +277,7 @@ namespace Allemex.Controls
             pictPreviewCentralView.Location = new Point(left, top);
         }
 
-        private void UpdateImageLocation2()
+        private void UpdateZoomedImageLocation()
         {
             int left = 0;
             int top = 0;

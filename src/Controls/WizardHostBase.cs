@@ -397,10 +397,10 @@ namespace Allemex.Controls
 
             // The returned index is the page's position in Pages, so the third page added gets 2.
             // Navigation uses this number.
-            int delta = _pages.Count - 1; 
-            page.SetParentInternal(this, delta);
+            int index = _pages.Count - 1;
+            page.SetParentInternal(this, index);
 
-            return delta;
+            return index;
         }
 
         /// <summary>

@@ -35,9 +35,9 @@ namespace Allemex.Utilities
                 throw new ArgumentOutOfRangeException("index");
             }
 
-            int IndexToUse = length;
+            int lengthToUse = length;
             if (dataToSign.Length-index < length)
-                IndexToUse = dataToSign.Length - index;
+                lengthToUse = dataToSign.Length - index;
 
             try
             {
@@ -51,7 +51,7 @@ namespace Allemex.Utilities
                     if (length==0)
                         return RSAalg.SignData(dataToSign, hash);
                     else
-                        return RSAalg.SignData(dataToSign, index,IndexToUse, hash);
+                        return RSAalg.SignData(dataToSign, index,lengthToUse, hash);
                 }
             }
             catch (CryptographicException ex)

@@ -29,17 +29,17 @@ namespace Allemex.Utilities
         {
             get
             {
-                return _iconIndicator;
+                return _iconIdentifier;
             }
         }
 
         private List<string> _extensions = new List<string>();
         private string _applicationName;
-        private string _iconIndicator;
+        private string _iconIdentifier;
         public RegisteredApplicationType(string applicationName, string extension, string iconIdentifier)
         {
             _applicationName = applicationName;
-            _iconIndicator = iconIdentifier;
+            _iconIdentifier = iconIdentifier;
             _extensions.Add(extension);
         }
         public override string ToString()
