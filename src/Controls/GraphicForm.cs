@@ -107,8 +107,7 @@ namespace Allemex.Controls
                         }
 
                         Point point = Win32.GetPoint(m.LParam);
-                        Point offset = Location;
-                        point.Offset(-offset.X, -Location.Y);
+                        point.Offset(-Location.X, -Location.Y);
 
                         // Check if any control buttons are being pressed
                         foreach (ControlButton button in m_controlButtons.Values)
@@ -155,8 +154,7 @@ namespace Allemex.Controls
                     if (m_controlButtonPressed != null)
                     {
                         Point point = Win32.GetPoint(m.LParam);
-                        Point offset = Location;
-                        point.Offset(-offset.X, -Location.Y);
+                        point.Offset(-Location.X, -Location.Y);
 
                         m_controlButtonPressed.MouseUp(point);
                         m_controlButtonPressed = null;

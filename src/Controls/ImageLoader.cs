@@ -105,7 +105,7 @@ namespace Allemex.Controls
             }
         }
 
-        private System.ComponentModel.BackgroundWorker _worker = new System.ComponentModel.BackgroundWorker();
+        private System.ComponentModel.BackgroundWorker _worker;
 
         public ImageLoader()
         {
@@ -246,7 +246,6 @@ namespace Allemex.Controls
                     // disposed.
                     item.Image = (Image)bm.Clone();
                     bm.Dispose();
-                    bm = null;
                 } catch (Exception ex) {
                     Helpers.Tracer.TraceEvent(TraceEventType.Error, 0, "Failed to get thumbnail: {0}{1}", System.Environment.NewLine, ex);
                 }
@@ -276,7 +275,6 @@ namespace Allemex.Controls
                     // Image.FromFile keeps the file locked until the image is disposed, so release
                     // it once the thumbnail exists.
                     n.Dispose();
-                    n = null;
                 }
                 // done here
                 item.Loaded = true;

@@ -553,12 +553,7 @@ namespace Allemex.Controls
                 {
                     // Resetting the index to -1 marks the item for the next InitiateImageLoad
                     // pass. The old image stays in LargeImageList.
-                    Int32 imageIndex = item.ImageIndex;
                     item.ImageIndex = -1;
-                    if (imageIndex > -1)
-                    {
-                        Boolean loading = ImagesLoading;
-                    }
                 }
             }
 
@@ -652,8 +647,7 @@ namespace Allemex.Controls
                 }
 
                 // The control repaints the loaded item here only when it uses UserPaint.
-                Boolean paintInvalidated = GetStyle(ControlStyles.UserPaint);
-                if (paintInvalidated)
+                if (GetStyle(ControlStyles.UserPaint))
                 {
                     Invalidate(this.GetItemRect(loadedItem.Index));
                 }
@@ -680,8 +674,7 @@ namespace Allemex.Controls
                 throw new ArgumentNullException("item");
             }
 
-            Boolean paintInvalidated = GetStyle(ControlStyles.UserPaint);
-            if (paintInvalidated)
+            if (GetStyle(ControlStyles.UserPaint))
             {
                 Invalidate(this.GetItemRect(item.Index));
             }

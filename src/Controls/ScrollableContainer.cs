@@ -194,8 +194,8 @@ namespace Allemex.Controls
         {
             // This is the fraction of travel, kept so a resize preserves the relative position. At
             // 250 of 500 it is 0.5, and after the range grows to 700 it becomes 350.
-            float currentHorizontalFraction = (float)_horizontalScrollbar.Value / (float)(_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange);
-            float currentVerticalFraction = (float)_verticalScrollbar.Value / (float)(_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange);
+            float currentHorizontalFraction = (float)_horizontalScrollbar.Value / (_horizontalScrollbar.Maximum - _horizontalScrollbar.LargeChange);
+            float currentVerticalFraction = (float)_verticalScrollbar.Value / (_verticalScrollbar.Maximum - _verticalScrollbar.LargeChange);
             // Starting at the origin makes the union run from (0,0) to the furthest child edge, so
             // leading empty space counts as content.
             Rectangle masterBounds = new Rectangle(0, 0, 0, 0);

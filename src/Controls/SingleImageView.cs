@@ -165,10 +165,9 @@ namespace Allemex.Controls
 
         private void ZoomOut()
         {
-            float ourScale = ViewScale;
             // The scale never drops below 0.15: 0.3 goes to 0.15, not 0.1. Zooming in has no upper
             // limit.
-            ViewScale = Math.Max(ourScale - 0.2f, 0.15f);
+            ViewScale = Math.Max(ViewScale - 0.2f, 0.15f);
         }
 
         protected override void OnVisibleChanged(EventArgs e)

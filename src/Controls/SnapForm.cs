@@ -51,9 +51,7 @@ namespace Allemex.Controls {
 
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.LinkDemand, Flags = System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode)]
         protected override void WndProc(ref Message m) {
-            Win32.WM Msg = (Win32.WM)m.Msg;
-
-            switch (Msg) {
+            switch ((Win32.WM)m.Msg) {
                 case Win32.WM.WM_MOVING: {
 
                         // LParam points to the proposed window rectangle in screen coordinates.
@@ -107,8 +105,7 @@ namespace Allemex.Controls {
         private bool IsShiftKeyPressed() {
             // GetKeyState sets the high bit while the key is down, so a negative short means Shift
             // is held.
-            short result = User32.GetKeyState((int)System.Windows.Forms.Keys.ShiftKey);
-            return (result < 0) ? true : false;
+            return User32.GetKeyState((int)System.Windows.Forms.Keys.ShiftKey) < 0;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Allemex.Utilities
     /// </remarks>
     public class SystemVolumeMonitor : NativeWindow, IDisposable {
         // shell change notification message (WM_USER + 1)
-        private const int ShellNotifyMessage = 1025;
+        private const int ShellNotifyMessage = (int)Win32.WM.WM_SHNOTIFY;
 
         /// <summary>
         /// True once notification is wanted. It can be true while m_notifyID is still 0, until the
